@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
+using PixelFormat = System.Drawing.Imaging.PixelFormat;
 
 using Sony.RaldaVo.TextGen.Widget;
 using Sony.RaldaVo.TextGen.CorePrimitives;
