@@ -3,11 +3,8 @@ using System;
 namespace Sony.RaldaVo.TextGen.CoreGraphics.FilterLibrary
 {
 	//	Light from the highlights, streaming away from a centre
-	public class Rays : StandardFilter
+	public class Rays : Glint
 	{
-		public double Threshold { get; set; }
-		public double Length { get; set; }
-		public double Strength { get; set; }
 		public double CenterX { get; set; }
 		public double CenterY { get; set; }
 
