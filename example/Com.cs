@@ -63,7 +63,7 @@ namespace Sony.RaldaVo.TextGen.Example
 			return (IUIChangeNotify)Marshal.GetTypedObjectForIUnknown(Create(changed,changedEx,undoRedo),typeof(HostObject));
 		}
 
-		// the timecode service: hh:mm:ss:ff at fps frames a second, labels a whole number of seconds apart
+		// the timecode service: hh:mm:ss:ff, labels whole seconds apart
 		public static ISfFormatTimecode Timecode (int fps)
 		{
 			// StringToNanos: the plug-in reads no timecode back

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -21,7 +22,7 @@ namespace Sony.RaldaVo.TextGen.Example
 		{
 			IFilterObject fobj=args.Length>1 ? factory.CreateFilter(args[1]) : null;
 			if (fobj==null) {
-				Console.Error.WriteLine("usage: presets|state|interpolate|render|edit FILTER ..., of a filter the plug-in makes");
+				Console.Error.WriteLine("usage: presets|state|interpolate|render|edit FILTER ... (see README)");
 				return 1;
 			}
 			MemoryStream state=new MemoryStream();
@@ -37,7 +38,7 @@ namespace Sony.RaldaVo.TextGen.Example
 			}
 			else if (args[0]=="render") {
 				if (args[2]!="-")
-					Load(fobj,File.ReadAllBytes(args[2]));
+					Load(fobj,File.ReadAllText(args[2]));
 				Bitmap src=args[3]=="-" ? new Bitmap(1280,720) : new Bitmap(args[3]);
 				Render(fobj,src,args.Length>5 ? double.Parse(args[5]) : 0.0,args.Length>6).Save(args[4]);
 			}
@@ -48,9 +49,10 @@ namespace Sony.RaldaVo.TextGen.Example
 			return 0;
 		}
 
-		public static void Load (IFilterObject fobj, byte[] state)
+		public static void Load (IFilterObject fobj, string state)
 		{
-			fobj.Deserialize(Com.Stream(new MemoryStream(state)),state.Length);
+			byte[] bytes=Encoding.UTF8.GetBytes(state);
+			fobj.Deserialize(Com.Stream(new MemoryStream(bytes)),bytes.Length);
 		}
 
 		public static Bitmap Render (IFilterObject fobj, Bitmap frame, double progress, bool floats)

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
 using Sony.RaldaVo.TextGen.CoreGraphics;
 using Sony.RaldaVo.TextGen.CoreGraphics.FilterLibrary;
-using Sony.RaldaVo.TextGen.ControlLibrary;
 using Sony.RaldaVo.TextGen.Example;
 using Sony.RaldaVo.TextGen.Interop;
 using Sony.RaldaVo.TextGen.WidgetLibrary;
@@ -16,7 +16,6 @@ using Sony.RaldaVo.TextGen.WidgetLibrary.TimelineEditor;
 
 namespace Sony.RaldaVo.TextGen.Tests
 {
-	// the plug-in through its COM interfaces and the example's host objects
 	public class PluginTests
 	{
 		private FilterFactory3 factory=new FilterFactory3();
@@ -58,7 +57,7 @@ namespace Sony.RaldaVo.TextGen.Tests
 			IFilterObject glint=factory.CreateFilter("Glint");
 			Bitmap result=Program.Render(glint,Frame(),0,false);
 			Assert.True(result.GetPixel(162,120).R>60 && result.GetPixel(162,122).R<30);
-			Program.Load(glint,Encoding.UTF8.GetBytes(State(glint).Replace("<Enabled>true","<Enabled>false")));
+			Program.Load(glint,State(glint).Replace("<Enabled>true","<Enabled>false"));
 			Assert.Equal(20,Program.Render(glint,Frame(),0,false).GetPixel(162,120).R);
 		}
 
@@ -73,7 +72,7 @@ namespace Sony.RaldaVo.TextGen.Tests
 		{
 			IFilterObject rays=factory.CreateFilter("Rays");
 			string state=State(factory.CreateFilterEx("Rays",1));
-			Program.Load(rays,Encoding.UTF8.GetBytes(state));
+			Program.Load(rays,state);
 			Assert.Equal(state,State(rays));
 		}
 
@@ -91,7 +90,7 @@ namespace Sony.RaldaVo.TextGen.Tests
 		public void TitlerMovesItsTextAlongItsKeyframes ()
 		{
 			IFilterObject titler=factory.CreateFilter("Titler");
-			Program.Load(titler,Encoding.UTF8.GetBytes(State(titler).Replace("<Keyframes />","<Keyframes><Keyframe><Time>2</Time><X>0.2</X><Y>0.5</Y></Keyframe></Keyframes>")));
+			Program.Load(titler,State(titler).Replace("<Keyframes />","<Keyframes><Keyframe><Time>2</Time><X>0.2</X><Y>0.5</Y></Keyframe></Keyframes>"));
 			Bitmap start=Program.Render(titler,new Bitmap(200,100),0,false), end=Program.Render(titler,new Bitmap(200,100),1,false);
 			Assert.True(Ink(start,100) && !Ink(end,100) && !Ink(start,40) && Ink(end,40));
 		}
@@ -108,14 +107,12 @@ namespace Sony.RaldaVo.TextGen.Tests
 		private string state;
 		private IUIObject ui;
 		private Control control;
-		private WidgetHost host;
 
 		private void Open (string filter, int width, int height)
 		{
 			ui=factory.CreateEditor(filter,-1,"");
 			control=Control.FromHandle(ui.GetHandle());
 			control.Size=new Size(width,height);
-			host=((WidgetHostControl)control).Host;
 			ui.SetChangeNotification(Com.Notify(delegate(string call, Stream changed, bool flag) {
 				calls.Add(call+" "+flag);
 				if (changed!=null)
@@ -123,11 +120,22 @@ namespace Sony.RaldaVo.TextGen.Tests
 			}));
 		}
 
+		// input as the window system hands it to the control
+		private void Send (string name, EventArgs e)
+		{
+			typeof(Control).GetMethod(name,BindingFlags.NonPublic|BindingFlags.Instance).Invoke(control,new object[] { e });
+		}
+
+		private void Mouse (string name, int x, int y)
+		{
+			Send(name,new MouseEventArgs(MouseButtons.Left,1,x,y,0));
+		}
+
 		private void Drag (int x, int y, int toX, int toY)
 		{
-			host.MouseDown(new Point(x,y));
-			host.MouseMove(new Point(toX,toY));
-			host.MouseUp(new Point(toX,toY));
+			Mouse("OnMouseDown",x,y);
+			Mouse("OnMouseMove",toX,toY);
+			Mouse("OnMouseUp",toX,toY);
 		}
 
 		[Fact]
@@ -138,13 +146,13 @@ namespace Sony.RaldaVo.TextGen.Tests
 			Assert.Equal(4*28+8,ui.GetHeight(440));
 			Drag(200,14,330,14);
 			Assert.Contains("<Threshold>0.89",state);
-			host.KeyDown(Keys.Control|Keys.Z);
-			host.KeyDown(Keys.Control|Keys.Y);
+			Send("OnKeyDown",new KeyEventArgs(Keys.Control|Keys.Z));
+			Send("OnKeyDown",new KeyEventArgs(Keys.Control|Keys.Y));
 			Assert.Equal(new string[] { "UIChanged False","UIChanged False","ChangedEx True","RequestUndoRedo False","RequestUndoRedo True" },calls);
 
 			// while a drag holds the mouse the host's state waits; then the dialog edits it
 			byte[] longGlints=Encoding.UTF8.GetBytes(State(factory.CreateFilterEx("Glint",1)));
-			host.MouseDown(new Point(200,42));
+			Mouse("OnMouseDown",200,42);
 			ui.Deserialize(Com.Stream(new MemoryStream(longGlints)),longGlints.Length);
 			Drag(200,42,200,42);
 			Assert.Contains("<Threshold>0.89",state);
@@ -172,7 +180,7 @@ namespace Sony.RaldaVo.TextGen.Tests
 			Open("Titler",880,540);
 			ui.SetRulerFormat(0,48000,30.0,120.0,4,4,960);
 			ui.SetDisplayAspect(1280,720,1.0);
-			host.KeyPress('!');
+			Send("OnKeyPress",new KeyPressEventArgs('!'));
 			Assert.Contains("<Text>Title!</Text>",state);
 			// at 5 s on the ruler, the title dragged up gets a keyframe there
 			Drag(440,500,440,500);

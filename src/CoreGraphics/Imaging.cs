@@ -79,7 +79,7 @@ namespace Sony.RaldaVo.TextGen.CoreGraphics
 				else
 					for (int x=0; x<Width*4; x++) {
 						int i=y*Width*4+x-x%4;
-						// light added to a pixel raises its coverage, so the bytes stay premultiplied
+						// added light raises coverage: the bytes stay premultiplied
 						float v=x%4==3 ? Math.Max(px[i+3],Math.Max(px[i],Math.Max(px[i+1],px[i+2]))) : px[i+rgba[x%4]];
 						Marshal.WriteByte(line,x,(byte)Math.Max(0,Math.Min(255,(int)(v*255f+0.5f))));
 					}

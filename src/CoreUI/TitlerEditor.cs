@@ -73,7 +73,7 @@ namespace Sony.RaldaVo.TextGen.CoreUI
 		public override void OnDraw (GraphicsState state)
 		{
 			Graphics g=state.Graphics;
-			g.Clear(Skin.BackColor);
+			g.Clear(ColorTranslator.FromHtml(Skin.Back));
 			RectangleF preview=Preview(), ruler=Ruler(), safe=SafeBox();
 			RenderSettings settings=new RenderSettings(frameWidth,frameHeight,pixelAspect,preview.Height/frameHeight);
 			settings.Background=Color.Black;
@@ -82,9 +82,9 @@ namespace Sony.RaldaVo.TextGen.CoreUI
 					Titler.RenderTo(dest,settings);
 				g.DrawImage(bmp,preview);
 			}
-			using (Brush fore=new SolidBrush(Skin.ForeColor))
+			using (Brush fore=new SolidBrush(ColorTranslator.FromHtml(Skin.Fore)))
 			using (Pen pen=new Pen(fore))
-			using (Pen accent=new Pen(Skin.AccentColor,2)) {
+			using (Pen accent=new Pen(ColorTranslator.FromHtml(Skin.Accent),2)) {
 				g.DrawRectangle(pen,safe.X,safe.Y,safe.Width,safe.Height);
 				g.DrawString("Safe border",Skin.Font,fore,safe.Right+6,safe.Y);
 				if (Preferences.ShowSafeBorder) {

@@ -44,11 +44,11 @@ namespace Sony.RaldaVo.TextGen.WidgetLibrary
 		public override void OnDraw (GraphicsState state)
 		{
 			Graphics g=state.Graphics;
-			g.Clear(Skin.BackColor);
+			g.Clear(ColorTranslator.FromHtml(Skin.Back));
 			List<PropertyDescriptor> parameters=Parameters();
-			using (Brush fore=new SolidBrush(Skin.ForeColor))
-			using (Brush accent=new SolidBrush(Skin.AccentColor))
-			using (Pen pen=new Pen(Skin.ForeColor)) {
+			using (Brush fore=new SolidBrush(ColorTranslator.FromHtml(Skin.Fore)))
+			using (Brush accent=new SolidBrush(ColorTranslator.FromHtml(Skin.Accent)))
+			using (Pen pen=new Pen(ColorTranslator.FromHtml(Skin.Fore))) {
 				for (int row=0; row<parameters.Count; row++) {
 					PropertyDescriptor property=parameters[row];
 					RectangleF track=Track(row);

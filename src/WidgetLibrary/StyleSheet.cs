@@ -15,7 +15,7 @@ namespace Sony.RaldaVo.TextGen.WidgetLibrary
 		[XmlAttribute] public string FontName;
 		[XmlAttribute] public float FontSize;
 		[XmlAttribute] public int RowHeight;
-		[XmlAttribute] public string Fore;
+		[XmlAttribute] public string Fore;	// colours, as HTML
 		[XmlAttribute] public string Back;
 		[XmlAttribute] public string Accent;
 		private Font font;
@@ -29,10 +29,6 @@ namespace Sony.RaldaVo.TextGen.WidgetLibrary
 				return font;
 			}
 		}
-
-		public Color ForeColor { get { return ColorTranslator.FromHtml(Fore); } }
-		public Color BackColor { get { return ColorTranslator.FromHtml(Back); } }
-		public Color AccentColor { get { return ColorTranslator.FromHtml(Accent); } }
 
 		public void ApplyLayoutChange ()
 		{

@@ -23,25 +23,22 @@ namespace Sony.RaldaVo.TextGen.CoreGraphics.Scripting
 		{
 			if (index<0 || index>=BlockCount)
 				return null;
-			return new ScriptableTextBlock(this,titler.Blocks[index]);
-		}
-
-		internal void OnModified ()
-		{
-			if (Modified!=null)
-				Modified();
+			return new ScriptableTextBlock(titler.Blocks[index],delegate {
+				if (Modified!=null)
+					Modified();
+			});
 		}
 	}
 
 	public class ScriptableTextBlock
 	{
-		private ScriptableTitler titler;
 		private TextBlock block;
+		private Action modified;
 
-		internal ScriptableTextBlock (ScriptableTitler titler, TextBlock block)
+		internal ScriptableTextBlock (TextBlock block, Action modified)
 		{
-			this.titler=titler;
 			this.block=block;
+			this.modified=modified;
 		}
 
 		public string Text
@@ -52,7 +49,7 @@ namespace Sony.RaldaVo.TextGen.CoreGraphics.Scripting
 		public void ReplaceSubstring (int start, int length, string text)
 		{
 			block.Text=block.Text.Remove(start,length).Insert(start,text);
-			titler.OnModified();
+			modified();
 		}
 	}
 }
