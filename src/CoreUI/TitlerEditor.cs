@@ -135,7 +135,8 @@ namespace Sony.RaldaVo.TextGen.CoreUI
 			}
 			else {
 				PointF p=ToFrame(point);
-				using (Graphics g=Graphics.FromImage(new Bitmap(1,1))) {
+				using (Bitmap bmp=new Bitmap(1,1))
+				using (Graphics g=Graphics.FromImage(bmp)) {
 					for (int i=0; i<Titler.Blocks.Length; i++) {
 						PointF at=Titler.Blocks[i].PositionAt(time);
 						if (Titler.DrawBlock(g,Titler.Blocks[i],new RenderSettings(frameWidth,frameHeight,pixelAspect,1.0),false).Contains(p.X*frameWidth,p.Y*frameHeight)) {
