@@ -16,6 +16,7 @@ namespace Sony.RaldaVo.TextGen.Example
 		private delegate int PointerCall (IntPtr self, IntPtr a, IntPtr b);
 		private delegate int StreamCall (IntPtr self, IntPtr data, int count, IntPtr done);
 		private delegate int FlagCall (IntPtr self, int flag);
+		private delegate int StreamFlagCall (IntPtr self, IntPtr stream, int flag);
 		private delegate int ToStringCall (IntPtr self, long nanos, int isLength, int truncate, out IntPtr timecode);
 		private delegate int SpacingCall (IntPtr self, long nanos, double scaler, out double major, out uint minor, out double fps, out int truncate);
 
@@ -55,7 +56,7 @@ namespace Sony.RaldaVo.TextGen.Example
 		public static IUIChangeNotify Notify (Action<string,Stream,bool> notified)
 		{
 			Call changed=delegate(IntPtr self) { notified("UIChanged",null,false); return 0; };
-			StreamCall changedEx=delegate(IntPtr self, IntPtr stream, int undoHint, IntPtr unused) {
+			StreamFlagCall changedEx=delegate(IntPtr self, IntPtr stream, int undoHint) {
 				notified("ChangedEx",(Stream)Marshal.GetObjectForIUnknown(stream),undoHint!=0);
 				return 0;
 			};
@@ -67,7 +68,7 @@ namespace Sony.RaldaVo.TextGen.Example
 		public static ISfFormatTimecode Timecode (int fps)
 		{
 			// StringToNanos: the plug-in reads no timecode back
-			Call notImplemented=delegate(IntPtr self) { return unchecked((int)0x80004001); };
+			StreamCall notImplemented=delegate { return unchecked((int)0x80004001); };
 			ToStringCall toString=delegate(IntPtr self, long nanos, int isLength, int truncate, out IntPtr timecode) {
 				long frames=nanos*fps/10000000L, seconds=frames/fps;
 				timecode=Marshal.StringToBSTR(string.Format("{0:00}:{1:00}:{2:00}:{3:00}",seconds/3600,seconds/60%60,seconds%60,frames%fps));

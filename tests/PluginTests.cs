@@ -152,6 +152,7 @@ namespace Sony.RaldaVo.TextGen.Tests
 
 			// while a drag holds the mouse the host's state waits; then the dialog edits it
 			byte[] longGlints=Encoding.UTF8.GetBytes(State(factory.CreateFilterEx("Glint",1)));
+			factory.CreateEditor("Glint",-1,"").Deserialize(Com.Stream(new MemoryStream(longGlints)),longGlints.Length);
 			Mouse("OnMouseDown",200,42);
 			ui.Deserialize(Com.Stream(new MemoryStream(longGlints)),longGlints.Length);
 			Drag(200,42,200,42);

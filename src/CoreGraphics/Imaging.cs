@@ -95,7 +95,6 @@ namespace Sony.RaldaVo.TextGen.CoreGraphics
 		{
 			if (release!=null)
 				release();
-			release=null;
 		}
 	}
 

@@ -136,9 +136,6 @@ namespace Sony.RaldaVo.TextGen.Interop
 			catch (Exception ex) {
                 throw ex;
 			}
-			finally {
-				Marshal.ReleaseComObject(stream);
-			}
 
 			return obj;
 		}
@@ -164,9 +161,6 @@ namespace Sony.RaldaVo.TextGen.Interop
 			catch (Exception ex) {
 				throw ex;
 			}
-			finally {
-				Marshal.ReleaseComObject(streamTarget);
-			}
 		}
 
 		internal static void Serialize (object obj, UCOMIStream stream)
@@ -186,7 +180,6 @@ namespace Sony.RaldaVo.TextGen.Interop
 			finally {
 				if (strm!=null)
 					strm.Close();
-				Marshal.ReleaseComObject(stream);
 			}
 		}
 	}

@@ -75,7 +75,7 @@ namespace Sony.RaldaVo.TextGen.WidgetLibrary
 			Invalidate();
 		}
 
-		public virtual void RestoreView ()
+		public void RestoreView ()
 		{
 			Invalidate();
 		}

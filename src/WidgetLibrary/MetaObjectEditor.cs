@@ -111,11 +111,5 @@ namespace Sony.RaldaVo.TextGen.WidgetLibrary
 				RaiseChangedEx(false);
 			}
 		}
-
-		public override void RestoreView ()
-		{
-			drag=null;
-			base.RestoreView();
-		}
 	}
 }

@@ -188,13 +188,19 @@ namespace Sony.RaldaVo.TextGen.Interop {
         void UpdateEditor()
         {
             // Ensure Editor functions and refreshes on a single thread
-            editor.WidgetHost.DisableInvalidations(true);
+            if (control != null)
+            {
+                editor.WidgetHost.DisableInvalidations(true);
+            }
 
             // Trigger Editor animation
             editor.DataContext = obj;
             editor.RestoreView();
             editor.Skin.ApplyLayoutChange();
-            editor.WidgetHost.DisableInvalidations(false);
+            if (control != null)
+            {
+                editor.WidgetHost.DisableInvalidations(false);
+            }
             editor.Invalidate();
         }
 
@@ -202,7 +208,7 @@ namespace Sony.RaldaVo.TextGen.Interop {
         {
             try
             {
-                if (control.Host.HasCapture)
+                if (control != null && control.Host.HasCapture)
                 {
                     return;
                 }

@@ -90,7 +90,7 @@ namespace Sony.RaldaVo.TextGen.CoreGraphics.FilterLibrary
 		}
 	}
 
-	//	Text blocks drawn over a frame, moved over time by their position keyframes
+	//	Text blocks on a clear frame, moved over time by their position keyframes
 	public class Titler : StandardFilter
 	{
 		public TextBlock[] Blocks { get; set; }
