@@ -429,7 +429,7 @@ namespace Sony.RaldaVo.TextGen.Interop {
 
             if (formatService != null)
             {
-                formatService.NanosToString((long)(time * (double)NanosPerSecond + 0.5),
+                formatService.NanosToString((long)(time * NanosPerSecond + 0.5),
                     false, truncateDecimal, out timecode);
             }
 
@@ -463,9 +463,9 @@ namespace Sony.RaldaVo.TextGen.Interop {
             {
                 double nanosMajor;
                 double nanosToPixelScale = timeToPixelScaler / NanosPerSecond;
-                formatService.GetRecommendedRulerSpacing((long)(minimumTime * (double)NanosPerSecond + 0.5),
+                formatService.GetRecommendedRulerSpacing((long)(minimumTime * NanosPerSecond + 0.5),
                     nanosToPixelScale, out nanosMajor, out minorTicks, out fpsQuantize, out truncateDecimal);
-                major = nanosMajor / (double)NanosPerSecond;
+                major = nanosMajor / NanosPerSecond;
             }
         }
 
