@@ -57,8 +57,7 @@ namespace Sony.RaldaVo.TextGen.Interop
 		{
 			FilterNode fnode=CreateFilterNode(filter,preset);
 			if (fnode!=null) {
-				FilterObject fobj=new FilterObject(fnode);
-				return fobj;
+				return new FilterObject(fnode);
 			}
 
 			// fail
@@ -73,8 +72,7 @@ namespace Sony.RaldaVo.TextGen.Interop
 		public IUIObject CreateEditor (string filter, int preset, string referencePage) {
 			try {
 				FilterNode fnode=CreateFilterNode(filter,preset);
-				UIObject uiobj=new UIObject(fnode.PrimaryObject,referencePage);
-				return uiobj;
+				return new UIObject(fnode.PrimaryObject,referencePage);
 			}
 			catch (Exception) {}
 
@@ -125,7 +123,7 @@ namespace Sony.RaldaVo.TextGen.Interop
 				byte[] buffer = new byte[1024*4];
 				while (len>0) {
 					int read = (int)Math.Min(len,buffer.Length);
-					stream.Read(buffer,read,new IntPtr(0));
+					stream.Read(buffer,read,IntPtr.Zero);
 					len-=read;
 					strm.Write(buffer,0,read);
 				}
@@ -155,7 +153,7 @@ namespace Sony.RaldaVo.TextGen.Interop
 					outLength-=read;
 					if (read<1)
 						break;
-					streamTarget.Write(buffer,read,new IntPtr(0));
+					streamTarget.Write(buffer,read,IntPtr.Zero);
 				}
 			}
 			catch (Exception ex) {
